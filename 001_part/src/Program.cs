@@ -198,7 +198,7 @@ internal class Program
         {
             if (IsDecimal(offsetConverted))
             {
-                offset = int.Parse(offsetConverted);
+                offset = (int)System.Numerics.BigInteger.Min(System.Numerics.BigInteger.Parse(offsetConverted), int.MaxValue);
             }
             else if (IsHex(offsetConverted))
             {
@@ -617,16 +617,21 @@ internal class Program
     }
 
     /// <summary>
-    /// Parses as a 64-bit value and then truncates to int. An unparsable string yields 0 instead of
-    /// throwing.
+    /// Parses as an unsigned 64-bit value. Anything above int.MaxValue, even too long for 64 bits,
+    /// yields int.MaxValue, which is beyond any file that is read. An unparsable string yields 0
+    /// instead of throwing.
     /// </summary>
     static int HexToDec(string hexString)
     {
         try
         {
             // Convert hex string to decimal
-            int decimalValue = (int)Convert.ToInt64(hexString, 16);
+            int decimalValue = (int)Math.Min(Convert.ToUInt64(hexString, 16), int.MaxValue);
             return decimalValue;
+        }
+        catch (OverflowException)
+        {
+            return int.MaxValue;
         }
         catch
         {
@@ -666,8 +671,8 @@ internal class Program
         if (decString.Contains('.') || decString.Contains(','))
             return false;
 
-        // Only allow digits 0-9, no sign, no 0x, etc.
-        if (!int.TryParse(decString, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out int result))
+        // Only allow digits 0-9, no sign, no 0x, etc. Any count of digits is decimal, even above int.MaxValue.
+        if (!System.Numerics.BigInteger.TryParse(decString, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out System.Numerics.BigInteger result))
             return false;
 
         // Allow zero or positive integers only

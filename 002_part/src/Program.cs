@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Numerics;
 using System.Text;
 
 class Program
@@ -201,7 +202,7 @@ class Program
             // hex 0x10. A value with any A..F letter falls through to hex.
             if (IsDecimalNumber(OffsetValue))
             {
-                OffsetNum = int.Parse(OffsetValue);
+                OffsetNum = (int)BigInteger.Min(BigInteger.Parse(OffsetValue), int.MaxValue);
             } else if (IsHexNumber(OffsetValue))
             {
                 OffsetNum = HexToInt(OffsetValue);
@@ -670,9 +671,14 @@ class Program
     {
         try
         {
-            // The text is parsed as a 64-bit value and cast to int, so values above int.MaxValue
-            // wrap around. Unparsable text returns 0.
-            return (int)Convert.ToInt64(hexString, 16);
+            // The text is parsed as an unsigned 64-bit value. Values above int.MaxValue, even too
+            // long for 64 bits, give int.MaxValue, which is beyond any file that is read.
+            // Unparsable text returns 0.
+            return (int)Math.Min(Convert.ToUInt64(hexString, 16), int.MaxValue);
+        }
+        catch (OverflowException)
+        {
+            return int.MaxValue;
         }
         catch
         {
@@ -713,9 +719,9 @@ class Program
             return false;
         }
 
-        // NumberStyles.None rejects signs, whitespace and separators. Values above int.MaxValue
-        // fail the parse and are then tried as hex.
-        if (!int.TryParse(decString, NumberStyles.None, CultureInfo.InvariantCulture, out int result))
+        // NumberStyles.None rejects signs, whitespace and separators. Any count of digits is
+        // decimal, even above int.MaxValue.
+        if (!BigInteger.TryParse(decString, NumberStyles.None, CultureInfo.InvariantCulture, out BigInteger result))
         {
             return false;
         }
