@@ -424,11 +424,19 @@ internal class Program
             return;
         }
 
-        // Check that the logical drive is not read-only media
-        var driveInfo = new DriveInfo(outputDriveLetterRoot);
+        // Check that the logical drive is not read-only media. DriveInfo throws for a network share
+        // (\\server\share), which has no drive letter, so a share skips the drive checks.
+        DriveInfo driveInfo = null;
+        try
+        {
+            driveInfo = new DriveInfo(outputDriveLetterRoot);
+        }
+        catch (ArgumentException)
+        {
+        }
         // DriveFormat is read only when IsReady is true, because reading it on a drive that isn't
         // ready throws.
-        if (driveInfo.DriveType == DriveType.CDRom || (driveInfo.IsReady && driveInfo.DriveFormat == "CDFS"))
+        if (driveInfo != null && (driveInfo.DriveType == DriveType.CDRom || (driveInfo.IsReady && driveInfo.DriveFormat == "CDFS")))
         {
             Console.ForegroundColor = ConsoleColor.Red;
             if (programLanguage == "Greek")
@@ -465,7 +473,7 @@ internal class Program
         }
 
         // Check if there is enough disk space available
-        if (driveInfo.IsReady && driveInfo.AvailableFreeSpace < filesize)
+        if (driveInfo != null && driveInfo.IsReady && driveInfo.AvailableFreeSpace < filesize)
         {
             Console.ForegroundColor = ConsoleColor.Red;
             if (programLanguage == "Greek")

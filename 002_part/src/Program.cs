@@ -444,9 +444,17 @@ class Program
             return;            
         }
 
-        // Check if output drive is not optical and not read-only
-        DriveInfo driveInfo = new(outputDrive);
-        if (driveInfo.DriveType == DriveType.CDRom || (driveInfo.IsReady && driveInfo.DriveFormat == "CDFS"))
+        // Check if output drive is not optical and not read-only. DriveInfo throws for a network
+        // share (\\server\share), which has no drive letter, so a share skips the drive checks.
+        DriveInfo driveInfo = null;
+        try
+        {
+            driveInfo = new(outputDrive);
+        }
+        catch (ArgumentException)
+        {
+        }
+        if (driveInfo != null && (driveInfo.DriveType == DriveType.CDRom || (driveInfo.IsReady && driveInfo.DriveFormat == "CDFS")))
         {
             Console.ForegroundColor = ConsoleColor.Red;
             if (Language == "Greek")
@@ -491,7 +499,7 @@ class Program
             return;
         }
 
-        if (driveInfo.IsReady)
+        if (driveInfo != null && driveInfo.IsReady)
         {
             // The space check compares against the input size only.
             if (driveInfo.AvailableFreeSpace < fileSize)
