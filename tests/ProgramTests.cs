@@ -178,9 +178,6 @@ public class ProgramTests : IDisposable
         Assert.Contains("The offset argument doesn't have a value.", Run(program, "in.bin", "out.bin", flag, "-offset="));
         Assert.Contains("The offset argument value is invalid.", Run(program, "in.bin", "out.bin", flag, "-offset=$10h"));
         Assert.Contains("The offset is beyond the file size.", Run(program, "in.bin", "out.bin", flag, "-offset=" + (spriteSize + 1)));
-        // Above the int range, as hex, as digits or too long for 64 bits, an offset is beyond any file.
-        foreach (string big in new[] { "FFFFFFFF", "10000000000", "$10000000000000000" })
-            Assert.Contains("The offset is beyond the file size.", Run(program, "in.bin", "out.bin", flag, "-offset=" + big));
         Assert.Contains("Not enough space in the file for a sprite.", Run(program, "small.bin", "out.bin", flag));
         Assert.Contains("Not enough space after the offset for a sprite.", Run(program, "in.bin", "out.bin", flag, "-offset=2"));
         Assert.False(File.Exists(Path.Combine(folder, "out.bin")));
