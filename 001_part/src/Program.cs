@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Numerics;
 
 internal class Program
 {
@@ -37,22 +39,22 @@ internal class Program
             numBitplanes = 1;
         }
 
-        string[] bp2p2Flags = { "-2bpp", "/2bpp" };
-        bool is2bppFlagArgument = args.Any(arg => bp2p2Flags.Contains(arg.ToLower()));
+        string[] bpp2Flags = { "-2bpp", "/2bpp" };
+        bool is2bppFlagArgument = args.Any(arg => bpp2Flags.Contains(arg.ToLower()));
         if (is2bppFlagArgument)
         {
             numBitplanes = 2;
         }
 
-        string[] bp2p3Flags = { "-3bpp", "/3bpp" };
-        bool is3bppFlagArgument = args.Any(arg => bp2p3Flags.Contains(arg.ToLower()));
+        string[] bpp3Flags = { "-3bpp", "/3bpp" };
+        bool is3bppFlagArgument = args.Any(arg => bpp3Flags.Contains(arg.ToLower()));
         if (is3bppFlagArgument)
         {
             numBitplanes = 3;
         }
 
         int offset = 0;
-        string offsetConverted = "";
+        string offsetValue = "";
         bool hasOffsetArgument = false;
         bool offsetArgumentIsEmpty = false;
         bool hasOverwrite = args.Contains("-o") || args.Contains("-O") ||
@@ -72,8 +74,8 @@ internal class Program
 
             if (found != null)
             {
-                offsetConverted = arg.Substring(found.Length, arg.Length - found.Length);
-                if (offsetConverted == "")
+                offsetValue = arg.Substring(found.Length, arg.Length - found.Length);
+                if (offsetValue == "")
                 {
                     offsetArgumentIsEmpty = true;
                 }
@@ -194,27 +196,27 @@ internal class Program
         }
 
         // Decimal is tried before hex, so "10" means ten, while "1A" or "$10" are read as hex.
-        if (offsetConverted != "")
+        if (offsetValue != "")
         {
-            if (IsDecimal(offsetConverted))
+            if (IsDecimal(offsetValue))
             {
-                offset = (int)System.Numerics.BigInteger.Min(System.Numerics.BigInteger.Parse(offsetConverted), int.MaxValue);
+                offset = (int)BigInteger.Min(BigInteger.Parse(offsetValue), int.MaxValue);
             }
-            else if (IsHex(offsetConverted))
+            else if (IsHex(offsetValue))
             {
-                offset = HexToDec(offsetConverted);
+                offset = HexToDec(offsetValue);
             }
             else
             {
                 bool IsOffsetInvalid = true;
                 // 'h'/'H' is treated the same as '$'. The length check requires exactly one marker
                 // character in total, so "$10h" or "$$10" are rejected.
-                string processedOffset = offsetConverted.Replace("h", "$").Replace("H", "$");
+                string processedOffset = offsetValue.Replace("h", "$").Replace("H", "$");
                 if (processedOffset.StartsWith('$') || processedOffset.EndsWith('$'))
                 {
                     // For example, "$1F": removing '$' leaves 2 characters, and 2 + 1 equals the
                     // original length of 3, so the value is accepted.
-                    if (processedOffset.Replace("$", "").Length + 1 == offsetConverted.Length)
+                    if (processedOffset.Replace("$", "").Length + 1 == offsetValue.Length)
                     {
                         processedOffset = processedOffset.Replace("$", "");
                         if (IsHex(processedOffset))
@@ -547,12 +549,12 @@ internal class Program
 
             // FileMode.Create truncates an existing file. Reaching this point with an existing
             // output requires the overwrite flag, which was checked above.
-            using (var outputFileData = new FileStream(outputFilePath, FileMode.Create, FileAccess.Write))
+            using (var outputStream = new FileStream(outputFilePath, FileMode.Create, FileAccess.Write))
             {
                 // Write bytes before offset unchanged
                 if (offset > 0)
                 {
-                    outputFileData.Write(inputFileData, 0, offset);
+                    outputStream.Write(inputFileData, 0, offset);
                 }
 
                 // Prepare the buffer starting at offset
@@ -569,15 +571,13 @@ internal class Program
 
                     Process128Block(block);
 
-                    outputFileData.Write(block, 0, numBytesToWrite);
+                    outputStream.Write(block, 0, numBytesToWrite);
                 }
 
                 // Write any remaining bytes exactly as they are, no processing
                 if (remainingBytes > 0)
                 {
-                    byte[] remainderBlock = new byte[remainingBytes];
-                    Array.Copy(inputFileData, offset + completeSpritesCount * 128, remainderBlock, 0, remainingBytes);
-                    outputFileData.Write(remainderBlock, 0, remainingBytes);
+                    outputStream.Write(inputFileData, offset + completeSpritesCount * 128, remainingBytes);
                 }
             }
 
@@ -634,8 +634,7 @@ internal class Program
         try
         {
             // Convert hex string to decimal
-            int decimalValue = (int)Math.Min(Convert.ToUInt64(hexString, 16), int.MaxValue);
-            return decimalValue;
+            return (int)Math.Min(Convert.ToUInt64(hexString, 16), int.MaxValue);
         }
         catch (OverflowException)
         {
@@ -680,7 +679,7 @@ internal class Program
             return false;
 
         // Only allow digits 0-9, no sign, no 0x, etc. Any count of digits is decimal, even above int.MaxValue.
-        if (!System.Numerics.BigInteger.TryParse(decString, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out System.Numerics.BigInteger result))
+        if (!BigInteger.TryParse(decString, NumberStyles.None, CultureInfo.InvariantCulture, out BigInteger result))
             return false;
 
         // Allow zero or positive integers only
@@ -715,7 +714,7 @@ internal class Program
         for (int group = 0; group < 4; group++)
         {
             int leftRight = (group % 2) * 8;     // 0 = left (0–7), 8 = right (8–15)
-            int baseCol = (group / 2) * 8;        // 0 = top, 8 = bottom
+            int baseRow = (group / 2) * 8;        // 0 = top, 8 = bottom
 
             for (int row = 0; row < 8; row++)
             {
@@ -729,15 +728,15 @@ internal class Program
                 byte b2 = block[inBase + 2];  // bitplane 2
                 byte b3 = block[inBase + 3];  // bitplane 3
 
-                int y = baseCol + row;
+                int y = baseRow + row;
                 // Only 0 or 1: selects the left or right byte of the two-byte row. Example: group
                 // 3, row 5 gives y = 13, so plane 0 lands at buffer[27].
-                int bitxbase = leftRight / 8;
+                int byteInRow = leftRight / 8;
 
-                buffer[y * 2 + bitxbase] = b0;
-                buffer[32 + y * 2 + bitxbase] = b1;
-                buffer[64 + y * 2 + bitxbase] = b2;
-                buffer[96 + y * 2 + bitxbase] = b3;
+                buffer[y * 2 + byteInRow] = b0;
+                buffer[32 + y * 2 + byteInRow] = b1;
+                buffer[64 + y * 2 + byteInRow] = b2;
+                buffer[96 + y * 2 + byteInRow] = b3;
             }
         }
 
