@@ -9,7 +9,7 @@ class Program
 {
     static void Main(string[] args)
     {
-        System.Console.OutputEncoding = Encoding.UTF8;
+        Console.OutputEncoding = Encoding.UTF8;
         Console.WriteLine("PC Engine sprites to planar graphics converter (PCEs2p.exe) v.1.0");
         Console.WriteLine("©2025 TorreLor (Telbevo)");
         Console.WriteLine("www.torrelor.example");
@@ -123,7 +123,7 @@ class Program
                 Console.WriteLine(" -offset=nn");
                 Console.WriteLine("    Συνώνυμα: -p=nn, -padding=nn.");
                 Console.WriteLine("    Μετατρέπει τα bytes τού αρχείου από τη συγκεκριμένη διεύθυνση (nn) και μετά.");
-                FromatOffsetText("    ");
+                FormatOffsetText("    ");
                 Console.WriteLine("    Η προεπιλεγμένη τιμή είναι μηδέν.");
                 Console.WriteLine("");
                 Console.WriteLine(" -1bpp | -2bpp | -3bpp | -4bpp");
@@ -153,7 +153,7 @@ class Program
                 Console.WriteLine(" -offset=nn");
                 Console.WriteLine("    Synonyms: -p=nn, -padding=nn.");
                 Console.WriteLine("    Converts the file bytes starting from the specified address (nn) onward.");
-                FromatOffsetText("    ");
+                FormatOffsetText("    ");
                 Console.WriteLine("    The default value is zero.");
                 Console.WriteLine("");
                 Console.WriteLine(" -1bpp | -2bpp | -3bpp | -4bpp");
@@ -190,7 +190,7 @@ class Program
                 Console.WriteLine("The offset argument doesn't have a value.");
             }
             Console.ResetColor();
-            FromatOffsetText();
+            FormatOffsetText();
             Console.WriteLine("");
             return;
         }
@@ -236,7 +236,7 @@ class Program
                         Console.WriteLine("The offset argument value is invalid.");
                     }
                     Console.ResetColor();
-                    FromatOffsetText();
+                    FormatOffsetText();
                     Console.WriteLine("");
                     return;
                 }
@@ -394,9 +394,7 @@ class Program
             outputDirectory = "";
         }
         if (string.IsNullOrEmpty(outputDrive)) {
-            { 
-                outputDrive = ""; // Ensure it's not null for the check below
-            }
+            outputDrive = ""; // Ensure it's not null for the check below
         }
 
         // Check if parent directory of output file exists
@@ -520,10 +518,10 @@ class Program
         }
 
         // Compute an input segment's size depending on the number of bitplanes it will be converted from
-        int smallestSegmentSize = 128 * bitPlanes / 4;
+        int segmentSize = 128 * bitPlanes / 4;
 
         // Verify that there are enough bytes for at least one sprite in the file
-        if (fileSize < smallestSegmentSize)
+        if (fileSize < segmentSize)
         {
             Console.ForegroundColor = ConsoleColor.Red;
             if (Language == "Greek")
@@ -554,7 +552,7 @@ class Program
             Console.WriteLine("");
             Console.ResetColor();
             return;
-        } else if (fileSize - OffsetNum < smallestSegmentSize)
+        } else if (fileSize - OffsetNum < segmentSize)
         {
             Console.ForegroundColor = ConsoleColor.Red;
             if (Language == "Greek")
@@ -578,8 +576,8 @@ class Program
             int dataLength = fileSize - OffsetNum;
 
             // Determine how many full input segments we can process
-            int iterations = dataLength / smallestSegmentSize;
-            int remainingBytes = dataLength % smallestSegmentSize;
+            int iterations = dataLength / segmentSize;
+            int remainingBytes = dataLength % segmentSize;
 
             // Create the output file, replacing any existing one
             using FileStream outStream = new(outputFilePath, FileMode.Create, FileAccess.Write);
@@ -587,31 +585,27 @@ class Program
             if (OffsetNum > 0) { outStream.Write(inputBytes, 0, OffsetNum); }
 
             // Creating arrays with adjusted length
-            byte[] arrayA = new byte[dataLength - remainingBytes];
-            Array.Copy(inputBytes, OffsetNum, arrayA, 0, arrayA.Length);
-            byte[] arrayB = new byte[iterations * 128];
+            byte[] segments = new byte[dataLength - remainingBytes];
+            Array.Copy(inputBytes, OffsetNum, segments, 0, segments.Length);
+            byte[] sprites = new byte[iterations * 128];
             if (bitPlanes < 4)
             {
                 // Pad each segment with zeros to a full 128-byte sprite
                 for (int i = 0; i < iterations; i++)
                 {
-                    byte[] tempArray = new byte[128];
-                    byte[] smallSegmentArray = new byte[smallestSegmentSize];
-                    Array.Copy(arrayA, i * smallestSegmentSize, smallSegmentArray, 0, smallSegmentArray.Length);
-                    Array.Copy(smallSegmentArray, 0, tempArray, 0, smallSegmentArray.Length);
-                    Array.Copy(tempArray, 0, arrayB, i * 128, 128);
+                    Array.Copy(segments, i * segmentSize, sprites, i * 128, segmentSize);
                 }
             } else { 
                 // At 4bpp both names refer to the same array. Its length, dataLength -
                 // remainingBytes, already equals iterations * 128, so no padding is needed.
-                arrayB = arrayA; 
+                sprites = segments; 
             }
 
             for (int i = 0; i < iterations; i++)
             {
                 byte[] block = new byte[128];
                 // Copy the i-th 128-byte sprite
-                Array.Copy(arrayB, i * 128, block, 0, 128);
+                Array.Copy(sprites, i * 128, block, 0, 128);
 
                 // Convert sprite data to planar
                 ConvertBlock(block);
@@ -623,11 +617,10 @@ class Program
             // Write leftover bytes (if any) unconverted
             if (remainingBytes > 0)
             {
-                byte[] leftover = new byte[remainingBytes];
                 // The leftover bytes start after the last whole input segment, so the segment size
-                // is used here, not 128. For the example above, they start at 16 + 15 * 64 = 976.
-                Array.Copy(inputBytes, OffsetNum + iterations * smallestSegmentSize, leftover, 0, remainingBytes);
-                outStream.Write(leftover, 0, remainingBytes);
+                // is used here, not 128. For example, at 2bpp with offset 16 and 15 whole segments,
+                // they start at 16 + 15 * 64 = 976.
+                outStream.Write(inputBytes, OffsetNum + iterations * segmentSize, remainingBytes);
             }
 
             Console.ForegroundColor = ConsoleColor.Green;
@@ -659,7 +652,7 @@ class Program
 
         // A local function so that it can read Language. spaces indents the text when it is
         // printed inside the usage block.
-        void FromatOffsetText(string spaces = "")
+        void FormatOffsetText(string spaces = "")
         {
             if (Language == "Greek")
             {
@@ -740,7 +733,7 @@ class Program
     /// Swaps the bytes of every 16-bit word in place, so 0x12 0x34 becomes 0x34 0x12. With an odd
     /// length, the last byte is left as it is.
     /// </summary>
-    static void SwapSpriteLowLine(byte[] block)
+    static void SwapPairsInBuffer(byte[] block)
     {
         // Swaps the two bytes of each 16-bit word
         for (int i = 0; i < block.Length; i += 2)
@@ -751,14 +744,9 @@ class Program
                 break;
             }
 
-            ref byte secondByteI1 = ref block[i + 1];
-            ref byte firstByteI = ref block[i];
-
-            byte tempFirstByte = block[i];
-            byte tempSecondByte = block[i + 1];
-
-            secondByteI1 = tempFirstByte;
-            firstByteI = tempSecondByte;
+            byte temp = block[i];
+            block[i] = block[i + 1];
+            block[i + 1] = temp;
         }
     }
     /// <summary>
@@ -770,7 +758,7 @@ class Program
     {
         // The swap must run before the reordering, because the plane and line indexes below refer
         // to the byte order after the swap.
-        SwapSpriteLowLine(block);
+        SwapPairsInBuffer(block);
 
         // New array of the same length as block
         byte[] reordered = new byte[128];
